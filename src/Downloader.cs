@@ -214,6 +214,9 @@ namespace DtwsDownloader
                     //规定字母K为单位换算 1024
                     speedLimit = speedLimit << 10;
                 }
+                // Closed once read, so SpeedSet can write the file again while this downloader lives.
+                sr.Close();
+                fs.Close();
             }
             catch(Exception){
                 //文件夹不存在时，直接下载不限速，所以不需要做异常处理
