@@ -62,6 +62,8 @@ namespace DtwsDownloader
         public MainWindow()
         {
             InitializeComponent();
+            //只在启动时设置一次证书检查
+            Util.SetCertificatePolicy();
 
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
             init();
