@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Resources;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -37,7 +36,7 @@ namespace DtwsDownloader.Tests
             }
 
             Assert.True(names.Count > 40);
-            Assert.Empty(names.Where(n => !keys.Contains(Uri.EscapeUriString(n).ToLowerInvariant())));
+            Assert.All(names, n => Assert.Contains(Uri.EscapeUriString(n).ToLowerInvariant(), keys));
         }
     }
 }
