@@ -160,6 +160,8 @@ namespace DtwsDownloader
             urlMergeleFinish = new bool[addr.Count];
             hasMergeSize = new long[addr.Count];
             FileBlock = new int[addr.Count];
+            // Zero until start runs, so HasDown can be read even if start returns early.
+            hasdown = new long[addr.Count];
             curPath = System.Windows.Forms.Application.StartupPath + "\\";
             for (int i = 0;i < addr.Count;i++)
             {
@@ -188,10 +190,23 @@ namespace DtwsDownloader
             if(url.Length != 0 && fileSize[0] == 0)
             {
                 // fileSize[0] == 0 marks sizes as not yet fetched. getWebFileSize adds to
-                // totalSize, so a second run would double the total.
-                getWebFileSize();
+                // totalSize, so a second run would double the total. If a size can't be had,
+                // nothing starts and both are cleared, so the next start asks again.
+                if (getWebFileSize() != "")
+                {
+                    fileSize[0] = 0;
+                    totalSize = 0;
+                    return;
+                }
             }
             
+            // Threads of an earlier run end after their current read. New ones must not append to
+            // the same piece files beside them.
+            foreach (Thread t in mythreads)
+            {
+                t.Join();
+            }
+            mythreads.Clear();
             shutdown = false;
             hasdown = new long[url.Length];
 
@@ -664,6 +679,7 @@ namespace DtwsDownloader
 
                 fileStreamTemp.Close();
                 hasMergeSize[urlId] += hasMergeSizeTemp;
+                hasMergeSizeTemp = 0;
                 //删除临时文件
                 try
                 {
@@ -749,7 +765,7 @@ namespace DtwsDownloader
        public void stop()
         {
             // This only sets the flag. Threads stop after their current read or at the next pass,
-            // leaving piece files for resume.
+            // leaving piece files for resume. start waits for them before starting new ones.
             shutdown = true;
         }
 

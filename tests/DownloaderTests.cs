@@ -118,8 +118,8 @@ namespace DtwsDownloader.Tests
             //限速时一秒内下载不完
             Assert.False(d.DownloadFinish());
             Assert.True(d.HasDown() < 20000);
+            //暂停后立即恢复，旧线程还在读时不能与新线程同写一个分段文件
             d.stop();
-            Thread.Sleep(500);
             writeSetting("False", "10");
             d.start();
             Assert.True(waitFor(d.DownloadFinish));
@@ -128,6 +128,27 @@ namespace DtwsDownloader.Tests
             Assert.Equal(data, File.ReadAllBytes(Path.Combine(folder, "dtws-data.7z.001")));
             Assert.Contains("/dtws-data.7z.001 bytes=1000-7999", server.Requests);
             Assert.DoesNotContain(server.Requests, r => r.StartsWith("/dtws-data.7z.001 bytes=0-"));
+        }
+
+        [Fact]
+        public void ResumeWithoutSizesStartsNothingAndAsksAgain()
+        {
+            byte[] data = serve("/dtws-data.7z.001", 3000);
+            Downloader d = new Downloader(new List<string> { server.Url + "/dtws-data.7z.001", server.Url + "/dtws-setup.exe" }, folder);
+            //安装程序的大小请求失败（404），如重启后恢复下载时
+            d.start();
+            Thread.Sleep(500);
+            Assert.False(d.DownloadFinish());
+            //窗口的计时器照常读取进度
+            Assert.Equal(0, d.HasDown());
+            Assert.DoesNotContain(server.Requests, r => r.Contains("bytes="));
+
+            byte[] setup = serve("/dtws-setup.exe", 2000);
+            d.start();
+            Assert.True(waitFor(d.DownloadFinish));
+            Assert.Equal(data.Length + setup.Length, d.TotalSize);
+            merge(d, 2);
+            Assert.Equal(setup, File.ReadAllBytes(Path.Combine(folder, "dtws-setup.exe")));
         }
 
         [Fact]
