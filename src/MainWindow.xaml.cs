@@ -190,9 +190,10 @@ namespace DtwsDownloader
 
             //禁止改变窗口大小
             ResizeMode = ResizeMode.NoResize;
+            FileStream fs = null;
             try
             {
-                FileStream fs = new FileStream(downloadFileInfoPath, FileMode.Open, FileAccess.Read);
+                fs = new FileStream(downloadFileInfoPath, FileMode.Open, FileAccess.Read);
                 StreamReader r = new StreamReader(fs, System.Text.Encoding.UTF8);
                 int over = 0;
 
@@ -272,6 +273,7 @@ namespace DtwsDownloader
             }
             catch (System.Exception)
             {
+                if (fs != null) fs.Close();
                 DownloadingPanel.Visibility = Visibility.Collapsed;
                 DownloadPanel.Visibility = Visibility.Visible;
             }
@@ -667,9 +669,9 @@ namespace DtwsDownloader
                         Process.Start(path + "\\" + getFileName(link));
                         break;
                     }
-                    catch (Exception)
+                    catch (Exception exception)
                     {
-
+                        MessageBox.Show(exception.Message);
                     }
                     break;
                 }
@@ -704,7 +706,7 @@ namespace DtwsDownloader
             catch (Exception) { };
             if (speedSet == null)
             {
-                speedSet = new SpeedSet(secretPath, version, false, "无限制");
+                speedSet = new SpeedSet(secretPath, version, false, "不限制");
             }
 
             bool needPause = false;

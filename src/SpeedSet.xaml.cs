@@ -30,7 +30,7 @@ namespace DtwsDownloader
         /// <param name="ver"></param>
         /// <param name="check"></param>
         /// <param name="speedLimit"></param>
-        public SpeedSet(string path, string ver, bool check = false, string speedLimit= "无限制")
+        public SpeedSet(string path, string ver, bool check = false, string speedLimit= "不限制")
         {
             secretPath = path;
             IsChecked = check;
@@ -103,8 +103,8 @@ namespace DtwsDownloader
             {
                 // Writes two lines: "True" or "False", then the limit text. Downloader.start reads
                 // the second line only after "True". FileMode.Create truncates any earlier file.
-                // If the folder is missing or opening fails, the error is swallowed and nothing is
-                // saved, but the window still closes.
+                // If the folder is missing or opening fails, the error is shown, nothing is saved
+                // and the window stays open.
                 FileStream fs = new FileStream(setFilePath, FileMode.Create);
                 StreamWriter sw = new StreamWriter(fs);
                 if (IsChecked)
@@ -119,9 +119,10 @@ namespace DtwsDownloader
                 sw.Close();
                 fs.Close();
             }
-            catch(Exception )
+            catch(Exception exception)
             {
-
+                MessageBox.Show(exception.Message);
+                return;
             }
             this.Close();
         }
