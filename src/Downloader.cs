@@ -39,9 +39,9 @@ namespace DtwsDownloader
         private bool shutdown;
 
         //已经下载完成的线程数
-        private int[] urlDownloadleFinish;
+        private int[] urlDownloadFinish;
         //合并情况
-        private bool[] urlMergeleFinish;
+        private bool[] urlMergeFinish;
 
         private long[] hasMergeSize;
 
@@ -115,7 +115,7 @@ namespace DtwsDownloader
             for (int i = 0; i < url.Length; ++i)
             {
                 // A URL counts as done once all NUM_THREAD ranges have called threadEnd.
-                if(urlDownloadleFinish[i] != NUM_THREAD)
+                if(urlDownloadFinish[i] != NUM_THREAD)
                 {
                     return false;
                 }
@@ -128,7 +128,7 @@ namespace DtwsDownloader
             // With no URLs this returns true.
             for (int i = 0; i < url.Length; ++i)
             {
-                if(!urlMergeleFinish[i])
+                if(!urlMergeFinish[i])
                 {
                     return false;
                 }
@@ -156,8 +156,8 @@ namespace DtwsDownloader
 
             savePath = downloadPath;
             fileSize = new int[addr.Count];
-            urlDownloadleFinish = new int[addr.Count];
-            urlMergeleFinish = new bool[addr.Count];
+            urlDownloadFinish = new int[addr.Count];
+            urlMergeFinish = new bool[addr.Count];
             hasMergeSize = new long[addr.Count];
             FileBlock = new int[addr.Count];
             // Zero until start runs, so HasDown can be read even if start returns early.
@@ -167,7 +167,7 @@ namespace DtwsDownloader
             {
                 fileSize[i] = 0;
                 hasMergeSize[i] = 0;
-                urlMergeleFinish[i] = false;
+                urlMergeFinish[i] = false;
             }
 
             // This setting is process-wide. The .NET Framework default of 2 connections per host
@@ -253,20 +253,20 @@ namespace DtwsDownloader
                     break;
                 }
                 //已经合并，或者文件已经存在并且与文件大小相差不足50字节
-                if (urlMergeleFinish[x] || ((fileSave.Exists) && ((abs(fileSize[x] - fileSave.Length)) < 50)))
+                if (urlMergeFinish[x] || ((fileSave.Exists) && ((abs(fileSize[x] - fileSave.Length)) < 50)))
                 {
                     //文件已经下载过了
-                    urlMergeleFinish[x] = true;
+                    urlMergeFinish[x] = true;
                     // A file within 50 bytes of the expected size counts as done, so expected 1000
                     // and file 960 passes. It is marked merged, so no pieces are merged into it.
-                    urlDownloadleFinish[x] = Downloader.NUM_THREAD;
+                    urlDownloadFinish[x] = Downloader.NUM_THREAD;
                     hasdown[x] += fileSize[x];
                     ++ x;
                     continue;
                 }
                 else {
-                    //正常下载，urlDownloadleFinish[x]为0，开启五个线程
-                    urlDownloadleFinish[x] = 0;
+                    //正常下载，urlDownloadFinish[x]为0，开启五个线程
+                    urlDownloadFinish[x] = 0;
                     // Arguments are evaluated left to right, so urlId gets x before fileSize[x++]
                     // advances it.
                     run(s, x, fileSize[x++], this.getFileName(s));
@@ -419,19 +419,19 @@ namespace DtwsDownloader
         private void download(object which)
         {
             //默认输入传递的对象类型
-            threadWork tmp = (threadWork)which;
+            threadWork work = (threadWork)which;
             //每个线程的Id
-            int threadId = tmp.threadId;
+            int threadId = work.threadId;
 
             //urlId与threadId作为临时文件名
-            string fileSave = savePath + tmp.urlId.ToString() + threadId.ToString() + ".tmp";
+            string fileSave = savePath + work.urlId.ToString() + threadId.ToString() + ".tmp";
             // Bytes already in a piece file from an earlier run count as downloaded.
-            FileInfo fileSaveI = new FileInfo(fileSave);
-            if (fileSaveI.Exists)
+            FileInfo fileSaveInfo = new FileInfo(fileSave);
+            if (fileSaveInfo.Exists)
             {
                 lock (this)
                 {
-                    hasdown[tmp.urlId] += (int)fileSaveI.Length;
+                    hasdown[work.urlId] += fileSaveInfo.Length;
                 }
             }
 
@@ -439,20 +439,19 @@ namespace DtwsDownloader
             for (; ; )
             {
                 //计算每个线程下载文件的段
-                int start = FileBlock[tmp.urlId] * threadId;
+                int start = FileBlock[work.urlId] * threadId;
                 // The range is recomputed on each pass from the piece file length, so after a
                 // dropped connection the next request starts where the file ends.
-                int endPoint = start + FileBlock[tmp.urlId] - 1;
-                int fileLength = tmp.lengthOfFile;
+                int endPoint = start + FileBlock[work.urlId] - 1;
                 if (threadId == Downloader.NUM_THREAD - 1)
-                    endPoint = fileLength - 1;
+                    endPoint = work.lengthOfFile - 1;
 
                 //试图打开对应的临时文件
                 //每一个线程单独记录已经下载的大小，存储在文件中
-                fileSaveI = new FileInfo(fileSave);
-                if (fileSaveI.Exists)
+                fileSaveInfo = new FileInfo(fileSave);
+                if (fileSaveInfo.Exists)
                 {
-                    start += (int)fileSaveI.Length;
+                    start += (int)fileSaveInfo.Length;
                 }
 
                 //文件下载应该结束 下载高度已满！
@@ -460,7 +459,7 @@ namespace DtwsDownloader
                 {
                     // The range is complete. This is checked before shutdown, so a finished range
                     // is still counted.
-                    threadEnd(tmp.urlId, tmp.fileName);
+                    threadEnd(work.urlId, work.fileName);
                     return;
                 }
 
@@ -475,7 +474,7 @@ namespace DtwsDownloader
                 Stream httpFileStream = null;
                 try
                 {
-                    req = (HttpWebRequest)WebRequest.Create(EncodeUrl(tmp.uri));
+                    req = (HttpWebRequest)WebRequest.Create(EncodeUrl(work.uri));
                     // A stalled read throws after 5 s. That ends the inner loop, and the outer
                     // loop reconnects.
                     req.ReadWriteTimeout = 5000;
@@ -575,7 +574,7 @@ namespace DtwsDownloader
                     {
                         // hasdown is shared by all threads of a URL, so it is updated under the
                         // lock.
-                        hasdown[tmp.urlId] += n;
+                        hasdown[work.urlId] += n;
                     }
                 } while (!shutdown);
 
@@ -601,7 +600,7 @@ namespace DtwsDownloader
             lock (this)
             {
                 // The threads of one URL can finish at the same time, hence the lock.
-                urlDownloadleFinish[urlId]++;
+                urlDownloadFinish[urlId]++;
             }
         }
 
@@ -611,7 +610,7 @@ namespace DtwsDownloader
         /// <param name="urlId"></param>
         public void mergeFile(int urlId)
         {
-            // Merging runs on its own background thread. urlMergeleFinish[urlId] is set only when
+            // Merging runs on its own background thread. urlMergeFinish[urlId] is set only when
             // it completes.
             new System.Threading.Thread(this._Merge)
             {
@@ -693,7 +692,7 @@ namespace DtwsDownloader
             }
             fs.Close();
             // This is set only after the output is closed.
-            urlMergeleFinish[urlId] = true;
+            urlMergeFinish[urlId] = true;
 
         }
 
@@ -701,15 +700,15 @@ namespace DtwsDownloader
         {
             //每个地址对应一个下载压缩文件
             HttpWebRequest wReq = null;
-            int gh = 0;
+            int id = 0;
             WebResponse wRes = null;
-            foreach (string k in url)
+            foreach (string u in url)
             {
                 try
                 {
                     // A GET is sent just to read Content-Length. The response is closed without
                     // reading the body.
-                    wReq = (HttpWebRequest)WebRequest.Create(EncodeUrl(k));
+                    wReq = (HttpWebRequest)WebRequest.Create(EncodeUrl(u));
                     wRes = wReq.GetResponse();
                 }
                 catch (Exception e)
@@ -719,8 +718,8 @@ namespace DtwsDownloader
                     return e.Message;
                 }
                 // Sizes are stored as int, so each file must be under 2 GiB.
-                fileSize[gh++] = (int)wRes.ContentLength;
-                totalSize += fileSize[gh - 1];
+                fileSize[id++] = (int)wRes.ContentLength;
+                totalSize += fileSize[id - 1];
 
                 wRes.Close();
             }
