@@ -198,7 +198,7 @@ namespace DtwsDownloader
                 int over = 0;
 
                 long totalSize = 0;
-                long remainSize = 0;
+                long hasDownSize = 0;
 
 
                 for (int i = 0; i < url.Count; i++)
@@ -216,10 +216,10 @@ namespace DtwsDownloader
                     {
                     }
 
-                    long ff = toDigit(r.ReadLine());
-                    remainSize += fileSize;
-                    totalSize += ff;
-                    if (Math.Abs(fileSize - ff) < 20) over++;
+                    long webFileSize = toDigit(r.ReadLine());
+                    hasDownSize += fileSize;
+                    totalSize += webFileSize;
+                    if (Math.Abs(fileSize - webFileSize) < 20) over++;
                 }
 
                 if (over == url.Count)
@@ -260,9 +260,9 @@ namespace DtwsDownloader
 
                     DownloadingPanel.Visibility = Visibility.Visible;
                     DownloadPanel.Visibility = Visibility.Collapsed;
-                    d = new Downloader(url, DownloadPath.Text.ToString());
+                    d = new Downloader(url, DownloadPath.Text);
                     process.Maximum = totalSize;
-                    process.Value = remainSize;
+                    process.Value = hasDownSize;
 
                     setDownloadState(PAUSE);
                 }
@@ -363,7 +363,7 @@ namespace DtwsDownloader
             }
 
             error.Content = "";
-            d = new Downloader(url, DownloadPath.Text.ToString());
+            d = new Downloader(url, DownloadPath.Text);
 
             String msg = d.getWebFileSize();
             error.Content = msg;
@@ -374,7 +374,7 @@ namespace DtwsDownloader
                 error.Content = "文件夹有问题";
                 return;
             }
-            if (d.TotalSize / 1048576 + 400 > getDiskFreeSpace(DownloadPath.Text.ToString()))
+            if (d.TotalSize / 1048576 + 400 > getDiskFreeSpace(DownloadPath.Text))
             {
                 error.Content = "磁盘空间不足";
                 return;
@@ -464,7 +464,7 @@ namespace DtwsDownloader
             }
             else
             {
-                downloadSpeed.Content = getSizeString((d.HasDown() - preHasDown) / countSecond) + "/" + "S";
+                downloadSpeed.Content = getSizeString((d.HasDown() - preHasDown) / countSecond) + "/S";
 
                 //显示有多少MB，有多少MB
                 downloadeMsg.Content = getSizeString(d.HasDown()) + "/" + getSizeString(d.TotalSize) + "  " + getFormatTime(d.TotalSize - d.HasDown(), d.HasDown() - preHasDown);
@@ -590,7 +590,7 @@ namespace DtwsDownloader
             }
             else
             {
-                System.Diagnostics.Process.Start("explorer.exe", DownloadPath.Text.ToString());
+                System.Diagnostics.Process.Start("explorer.exe", DownloadPath.Text);
             }
         }
 
